@@ -1,0 +1,243 @@
+using Newtonsoft.Json;
+using System;
+using System.Reflection.Emit;
+using System.Web.Script.Serialization;
+
+namespace JALVOTOR
+{
+    /// <summary>
+    /// Converts the insurer's entity reply into the flat Fetchproposalresponse JSON, or into
+    /// ErrorResponse JSON when the success shape cannot be parsed.
+    /// </summary>
+    public class FetchProposalMapping
+    {
+        public string Fetchproposalresponse(string res)
+        {
+
+            // The local variable has the same name as its type.
+            Fetchproposalresponse Fetchproposalresponse = new Fetchproposalresponse();
+
+            string response = string.Empty;
+            string Entityjsonvalue = string.Empty;
+            string Entityjsonresponse1 = string.Empty;
+            Renewaldropofflink.APIRequest apiRequest =new Renewaldropofflink.APIRequest();  
+            // The licence lookup endpoint is fixed here, so changing environments means editing
+            // this line.
+            string url = "https://api-uat.example/Banca/FetchlicenceNumber";
+            try
+            {
+
+                // If this deserialization or any later null access throws, control falls to the
+                // outer catch, which treats the input as an error reply.
+                Response2 Getentityres = new JavaScriptSerializer().Deserialize<Response2>(res);
+
+                ErrorResponse errorResponse = new ErrorResponse();
+
+                // A responseCode other than "200" that parses cleanly returns an empty string, not
+                // an error JSON.
+                if (Getentityres.response.responseCode == "200")
+                {
+
+                    try
+                    {
+
+                        if (Getentityres.response.responseCode != null && Getentityres.response.responseCode != "")
+                        {
+                            Fetchproposalresponse.ErrCode = "0";
+                        }
+
+                        if (Getentityres.entityDetail.entityDetails.proposalNumber != null && Getentityres.entityDetail.entityDetails.proposalNumber != "")
+                        {
+                            Fetchproposalresponse.ProposalNo = Getentityres.entityDetail.entityDetails.proposalNumber.ToString();
+                        }
+
+                        if (Getentityres.entityDetail.entityDetails.policyTerm != null && Getentityres.entityDetail.entityDetails.policyTerm != "")
+                        {
+                            Fetchproposalresponse.PolicyTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
+                            // PremiumPaymentTerm is overwritten with "EFT" further down, so the
+                            // term copied here never reaches the output.
+                            Fetchproposalresponse.PremiumPaymentTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
+                        }
+                        if (!string.IsNullOrEmpty(Getentityres.entityDetail.entityDetails.premiumFrequency))
+                        {
+                            Fetchproposalresponse.Frequency = Getentityres.entityDetail.entityDetails.premiumFrequency.ToString();
+                        }
+
+
+
+
+
+                        foreach (var relation in Getentityres.entityDetail.entityDetails.relations)
+                        {
+                            // Only the "POLICY-HOL" relation fills the name fields; if several
+                            // match, the last one wins.
+                            if (relation.role == "POLICY-HOL")
+                            {
+                                if (relation.party.initial != null && relation.party.initial != "")
+                                {
+                                    Fetchproposalresponse.Title = relation.party.initial.ToString();
+                                }
+
+                                if (relation.party.firstName != null && relation.party.firstName != "")
+                                {
+                                    Fetchproposalresponse.Firstname = relation.party.firstName.ToString();
+                                }
+                                if (!string.IsNullOrEmpty(relation.party.middleName))
+                                {
+                                    Fetchproposalresponse.Middlename = relation.party.middleName.ToString();
+                                }
+                                // Calling ToString on a null lastName or dateofBirth throws here,
+                                // which sends the whole reply down the error path.
+                                if (!string.IsNullOrEmpty(relation.party.lastName.ToString()))
+                                {
+                                    Fetchproposalresponse.Lastname = relation.party.lastName.ToString();
+                                }
+                                if (!string.IsNullOrEmpty(relation.party.dateofBirth.ToString()))
+                                {
+                                    Fetchproposalresponse.DOB = relation.party.dateofBirth.ToString();
+
+                                }
+                                foreach (PartyDetail pd in relation.party.partyDetails)
+                                {
+                                    if (pd.attributes.attributeName == "PAN Number")
+                                    {
+                                        if (pd.attributes.attributeValue != null && pd.attributes.attributeValue != "")
+                                        {
+                                            Fetchproposalresponse.PAN_Required = pd.attributes.attributeValue.ToString();
+                                        }
+                                    }
+                                }
+
+
+                            }
+                        }
+                        foreach (BasicdetailAttribute ba in Getentityres.entityDetail.entityDetails.basicdetailAttribute)
+                        {
+
+
+                            if (ba.name == "Plan")
+                            {
+                                Fetchproposalresponse.Plan_name = ba.value.ToString();
+
+                            }
+                            if (ba.name == "Partner SP Code")
+                            {
+                                if (ba.value != null)
+                                {
+                                    Entityjsonvalue = ba.value.ToString();
+                                    var aliceencReq = new { licenceNumber = Entityjsonvalue };
+                                    string Entityjsonvalue2 = JsonConvert.SerializeObject(aliceencReq);
+                                    apiRequest.callApipost(url, Entityjsonvalue2, ref Entityjsonresponse1);
+                                    // The lookup reply is prefixed with "200_" on success;
+                                    // stripping it leaves the JSON body. Every other occurrence of
+                                    // "200_" is removed too.
+                                    Entityjsonresponse1 = Entityjsonresponse1.Replace("200_", "");
+
+                                    licence objfetchpropresponse = new JavaScriptSerializer().Deserialize<licence>(Entityjsonresponse1);
+                                    Fetchproposalresponse.CIFCode = objfetchpropresponse.LicenceNumber.ToString();
+                                }
+                            }
+                            // This inner scan covers all attributes on every pass of the outer
+                            // loop, so BankAccountNo is reassigned once per attribute; the last
+                            // match is the one kept.
+                            for (int i = 0; i < Getentityres.entityDetail.entityDetails.basicdetailAttribute.Count; i++)
+                            {
+                                if (Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute != null)
+                                {
+                                    for (int j = 0; j < Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute.Count; j++)
+                                    {
+                                        if (Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes != null)
+                                        {
+                                            for (int k = 0; k < Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes.Count; k++)
+                                            {
+                                                if (Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].name == "Bank A/C No")
+                                                {
+                                                    if (Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].value != null)
+                                                    {
+                                                        Fetchproposalresponse.BankAccountNo = Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].value.ToString();
+                                                    }
+                                                }
+
+                                            }
+                                        }
+                                    }
+
+                                }
+
+
+                            }
+
+
+
+                        }
+                        Fetchproposalresponse.PremiumPaymentTerm = "EFT";
+                        foreach (Member mi in Getentityres.entityDetail.entityDetails.members)
+                            {
+                                foreach (MemberDetail md in mi.memberDetails)
+                            {
+                                if(md.name == "Applicable Sum Insured")
+                                {
+                                    if (md.value != "" && md.value != null)
+                                    {
+                                        Fetchproposalresponse.BasicSumAssured = md.value.ToString();
+                                    }
+                                }
+                            }
+                            }
+                       
+                        // The last "Net Premium" entry sets the total.
+                        foreach (PremiumDetail pm in Getentityres.entityDetail.premiumDetails.premiumDetails)
+                        {
+                            if(pm.name == "Net Premium")
+                            {
+                                Fetchproposalresponse.Totalpremiumamount = pm.value.ToString();
+                            }
+                        }
+
+                        response = new JavaScriptSerializer().Serialize(Fetchproposalresponse).ToString();
+                        return response;
+                    }
+                    catch (Exception ex)
+                    {
+                        // The message is discarded, so a failure inside the mapping falls through
+                        // and returns an empty string.
+                        ex.Message.ToString();
+                    }
+
+                }
+            }
+            catch
+            {
+                // This reparse can itself throw if res is not the error shape, and that exception
+                // escapes the method.
+                getentityerrorres Getentityres = new JavaScriptSerializer().Deserialize<getentityerrorres>(res);
+
+                ErrorResponse errorResponse = new ErrorResponse();
+
+                if (Getentityres.response.responseCode != null && Getentityres.response.responseCode != "")
+                {
+                    errorResponse.ErrCode = "1";
+                }
+
+
+                // With several messages, the last non-empty description and type win.
+                foreach (Message item in Getentityres.response.messages)
+                {
+                    if (item.messageDescription != null && item.messageDescription != "")
+                    {
+                        errorResponse.ErrDescription = item.messageDescription.ToString();
+                    }
+                    if (item.messageType != null && item.messageType != "")
+                    {
+                        errorResponse.Remarks = item.messageType.ToString();
+                    }
+                }
+
+                response = new JavaScriptSerializer().Serialize(errorResponse).ToString();
+            }
+            return response;
+        }
+
+
+    }
+}
