@@ -221,7 +221,7 @@ namespace JALVOTOR
 
 
                 // With several messages, the last non-empty description and type win.
-                foreach (Message item in Getentityres.response.messages)
+                foreach (Message1 item in Getentityres.response.messages)
                 {
                     if (item.messageDescription != null && item.messageDescription != "")
                     {

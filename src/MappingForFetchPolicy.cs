@@ -197,7 +197,7 @@ foreach (JALVOTOR.CollectionDetail coll in Jsonres.entityDetail.entityDetails.co
                 }
                 // With several messages, the last non-empty description and type are the ones
                 // kept.
-                foreach (Message item in errorJson.response.messages)
+                foreach (Message1 item in errorJson.response.messages)
                 {
                     if (item.messageDescription != null && item.messageDescription != "")
                     {

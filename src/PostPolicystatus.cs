@@ -124,7 +124,7 @@ namespace JALVOTOR
                 errres.ErrCode = "1";
 
             }
-            foreach (Message item in Jsonres.response.messages)
+            foreach (Message1 item in Jsonres.response.messages)
             {
                 if (item.messageDescription != null && item.messageDescription != "")
                 {

@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 
-namespace JALVOTOR
+namespace JALVOTOR.SYNOROClass.AffinityRequest
 {
     /// <summary>
     /// Request body for an affinity premium posting; every field is carried as a string, including

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace JALVOTOR
 {
-    public class Message
+    public class Message1
     {
         /// <summary>
         /// Not a property, so JavaScriptSerializer neither reads nor writes it.
@@ -17,7 +17,7 @@ namespace JALVOTOR
     {
         public string responseCode { get; set; }
         public object responseMessage { get; set; }
-        public List<Message> messages { get; set; }
+        public List<Message1> messages { get; set; }
     }
     /// <summary>
     /// entityDetail is an object so that error replies parse whatever that node holds.
