@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Configuration;
 using System.Reflection.Emit;
 using System.Web.Script.Serialization;
 
@@ -21,9 +22,7 @@ namespace JALVOTOR
             string Entityjsonvalue = string.Empty;
             string Entityjsonresponse1 = string.Empty;
             Renewaldropofflink.APIRequest apiRequest =new Renewaldropofflink.APIRequest();  
-            // The licence lookup endpoint is fixed here, so changing environments means editing
-            // this line.
-            string url = "https://api-uat.example/Banca/FetchlicenceNumber";
+            string url = ConfigurationManager.AppSettings["LicenceLookupUrl"];
             try
             {
 

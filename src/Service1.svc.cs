@@ -1017,6 +1017,7 @@ namespace JALVOTOR
                         affReq1.PremiumType = paymentrequest2.PremiumType.ToString();
                         affReq1.TranId = paymentrequest2.TranId.ToString();
                         affReq1.PolicyProposalNo = paymentrequest2.PolicyProposalNo.ToString();
+                        affReq1.TranAmt = paymentrequest2.TranAmt.ToString();
                         affReq1.BankCode = paymentrequest2.BankCode.ToString();
                         affReq1.BranchCode = paymentrequest2.BranchCode.ToString();
                         affReq1.DebitAcNo = paymentrequest2.DebitAcNo.ToString();
