@@ -72,22 +72,15 @@ namespace JALVOTOR.Tests
         }
 
         [Fact]
-        public void PolicyStatusTranslatesAListedCode()
+        public void PolicyStatusTranslatesAListedCodeAndLeavesAnUnlistedOneNull()
         {
             var status = Json.Deserialize<PolicystatusRES>(new MappingPolicyStatus().PolicyStatusResponse(GetEntity("policyNumber=2001-0004567-00")));
-
             Assert.Equal("0", status.ErrCode);
             Assert.Equal("IF", status.Status);
             Assert.Equal("2001-0004567-00 PR100234 15/01/2027", string.Join(" ", status.PolicyNo, status.ProposalNo, status.DueDate));
-        }
 
-        [Fact]
-        public void PolicyStatusLeavesAnUnlistedCodeNull()
-        {
-            var status = Json.Deserialize<PolicystatusRES>(new MappingPolicyStatus().PolicyStatusResponse(GetEntity("proposalNumber=PR100890")));
-
-            Assert.Equal("0", status.ErrCode);
-            Assert.Equal("PR100890", status.ProposalNo);
+            status = Json.Deserialize<PolicystatusRES>(new MappingPolicyStatus().PolicyStatusResponse(GetEntity("proposalNumber=PR100890")));
+            Assert.Equal("0 PR100890", status.ErrCode + " " + status.ProposalNo);
             Assert.Null(status.Status);
         }
 
