@@ -1,6 +1,7 @@
 // Stand-in for the insurer's servers, which can't be had here: its getEntity lookup, its agent
-// licence-number lookup (FetchlicenceNumber: business data, not a software licence) and its payment
-// posting. A small HttpListener program on 127.0.0.1 that answers from insurer.json for the tests.
+// licence-number lookup (FetchlicenceNumber: business data, not a software licence), its payment
+// posting and the affinity posting (proposalstatusfetch.php), which is answered the same way.
+// A small HttpListener program on 127.0.0.1 that answers from insurer.json for the tests.
 // Build: mcs -r:System.Web.Extensions InsurerApi.cs    Run: mono InsurerApi.exe PORT insurer.json
 using System;
 using System.Collections;
@@ -80,7 +81,7 @@ class InsurerApi
             reply = new { LicenceNumber = licences[code] };
             return 200;
         }
-        if (request.HttpMethod == "POST" && path.EndsWith("/paymentPosting"))
+        if (request.HttpMethod == "POST" && (path.EndsWith("/paymentPosting") || path.EndsWith("/proposalstatusfetch.php")))
         {
             string number = (string)posted["PolicyProposalNo"];
             if (FindEntity("policyNumber", number) == null && FindEntity("proposalNumber", number) == null)
