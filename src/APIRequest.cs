@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Text;
 
 namespace Renewaldropofflink
 {
@@ -11,41 +10,15 @@ namespace Renewaldropofflink
     public class APIRequest
     {
         /// <summary>
-        /// GETs url. On success response is the status code, "_" and the body, e.g. "200_{...}".
-        /// </summary>
-        public bool callApi(string url, ref string response)
-        {
-            return send(url, "GET", null, ref response);
-        }
-
-        /// <summary>
-        /// POSTs json to url; the reply is given back as in callApi.
-        /// </summary>
-        public bool callApipost(string url, string json, ref string response)
-        {
-            return send(url, "POST", json, ref response);
-        }
-
-        /// <summary>
-        /// Returns true only for a successful HTTP response; on false, response holds either the
+        /// GETs url. Returns true only for a successful HTTP response, and response is then the
+        /// status code, "_" and the body, e.g. "200_{...}"; on false, response holds either the
         /// server's error body as it came or an exception message.
         /// </summary>
-        private bool send(string url, string method, string json, ref string response)
+        public bool callApi(string url, ref string response)
         {
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = method;
-                if (json != null)
-                {
-                    byte[] body = Encoding.UTF8.GetBytes(json);
-                    request.ContentType = "application/json";
-                    request.ContentLength = body.Length;
-                    using (Stream requestStream = request.GetRequestStream())
-                    {
-                        requestStream.Write(body, 0, body.Length);
-                    }
-                }
                 using (var reply = (HttpWebResponse)request.GetResponse())
                 using (var reader = new StreamReader(reply.GetResponseStream()))
                 {
@@ -66,6 +39,20 @@ namespace Renewaldropofflink
                 response = e.Message;
                 return false;
             }
+        }
+
+        /// <summary>
+        /// POSTs json to url with PostAPIRequest; on success the body is prefixed with "200_", on
+        /// failure response is as in callApi.
+        /// </summary>
+        public bool callApipost(string url, string json, ref string response)
+        {
+            bool ok = new JALVOTOR.PostAPIRequest().callApi(url, json, ref response);
+            if (ok)
+            {
+                response = "200_" + response;
+            }
+            return ok;
         }
     }
 }
