@@ -105,22 +105,21 @@ namespace JALVOTOR
             return plainString;
         }
         //-------------------Symmetric Key Encryption/Decryption Methods for request/response-----------------------------
-        public string DecryptReqToken(string encryptedReqToken, X509Certificate2 x509publicCertificate)
+        public string DecryptReqToken(string encryptedReqToken, X509Certificate2 x509privateCertificate)
         {
             // Any failure is swallowed and null is returned, so callers must check for null rather
             // than catch.
             try
             {
                 byte[] encryptedData = Convert.FromBase64String(encryptedReqToken);
-                // Access the RSA public key for decryption
-                using (RSACryptoServiceProvider rsa = (RSACryptoServiceProvider)x509publicCertificate.PublicKey.Key)
-                {
-                    // Uses the public key with PKCS#1 v1.5 padding (false), unlike the OAEP-SHA256
-                    // used by every other RSA path in this class.
-                    byte[] decryptedData = rsa.Decrypt(encryptedData, false);
-                    string decryptedText = Encoding.UTF8.GetString(decryptedData);
-                    return decryptedText;
-                }
+                // Access the RSA private key for decryption; it belongs to the certificate, which
+                // keeps using it, so it is not disposed here.
+                var rsa = x509privateCertificate.PrivateKey as RSACryptoServiceProvider;
+                // PKCS#1 v1.5 padding (false), unlike the OAEP-SHA256 used by every other RSA path
+                // in this class.
+                byte[] decryptedData = rsa.Decrypt(encryptedData, false);
+                string decryptedText = Encoding.UTF8.GetString(decryptedData);
+                return decryptedText;
             }
             catch (Exception ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Web.Script.Serialization;
@@ -58,6 +59,15 @@ namespace JALVOTOR.Tests
             Assert.True(enc.VerifySignedStringWithDSC("Resp." + request.apiKey + "." + encsessionkey + "." + respData, respToken, publicCertificate));
             Assert.Equal(sessionKey, enc.DecryptSessionKeyWithDSC(encsessionkey, privateCertificate));
             Assert.Equal("{\"ErrCode\":\"0\"}", enc.DecryptStringWithSessionKey(sessionKey, respData, ApiKey));
+        }
+
+        [Fact]
+        public void ReqTokenOpensWithThePrivateKeyWhichStaysUsable()
+        {
+            byte[] token = ((RSACryptoServiceProvider)publicCertificate.PublicKey.Key).Encrypt(Encoding.UTF8.GetBytes("TOKEN-0001"), false);
+
+            Assert.Equal("TOKEN-0001", enc.DecryptReqToken(Convert.ToBase64String(token), privateCertificate));
+            Assert.Equal(ApiKey, enc.DecryptAPIKey(request.apiKey, privateCertificate));
         }
 
         [Fact]
