@@ -66,10 +66,13 @@ namespace JALVOTOR
                     return false;
                 }
 
-                var sr = new StreamReader(response.GetResponseStream());
-                string responseXML1 = sr.ReadToEnd();
+                using (response)
+                using (var sr = new StreamReader(response.GetResponseStream()))
+                {
+                    string responseXML1 = sr.ReadToEnd();
 
-                responseXML = responseXML1;
+                    responseXML = responseXML1;
+                }
             }
             catch (Exception e)
             {
