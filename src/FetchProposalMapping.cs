@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Configuration;
 using System.Reflection.Emit;
+using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 
 namespace JALVOTOR
@@ -26,14 +27,14 @@ namespace JALVOTOR
             try
             {
 
-                // If this deserialization or any later null access throws, control falls to the
+                // If this deserialization or the responseCode check throws, control falls to the
                 // outer catch, which treats the input as an error reply.
                 Response2 Getentityres = new JavaScriptSerializer().Deserialize<Response2>(res);
 
                 ErrorResponse errorResponse = new ErrorResponse();
 
-                // A responseCode other than "200" that parses cleanly returns an empty string, not
-                // an error JSON.
+                // A responseCode other than "200" that parses cleanly gets the error JSON with the
+                // reply's responseMessage.
                 if (Getentityres.response.responseCode == "200")
                 {
 
@@ -85,13 +86,11 @@ namespace JALVOTOR
                                 {
                                     Fetchproposalresponse.Middlename = relation.party.middleName.ToString();
                                 }
-                                // Calling ToString on a null lastName or dateofBirth throws here,
-                                // which sends the whole reply down the error path.
-                                if (!string.IsNullOrEmpty(relation.party.lastName.ToString()))
+                                if (!string.IsNullOrEmpty(relation.party.lastName))
                                 {
                                     Fetchproposalresponse.Lastname = relation.party.lastName.ToString();
                                 }
-                                if (!string.IsNullOrEmpty(relation.party.dateofBirth.ToString()))
+                                if (!string.IsNullOrEmpty(relation.party.dateofBirth))
                                 {
                                     Fetchproposalresponse.DOB = relation.party.dateofBirth.ToString();
 
@@ -128,9 +127,8 @@ namespace JALVOTOR
                                     string Entityjsonvalue2 = JsonConvert.SerializeObject(aliceencReq);
                                     apiRequest.callApipost(url, Entityjsonvalue2, ref Entityjsonresponse1);
                                     // The lookup reply is prefixed with "200_" on success;
-                                    // stripping it leaves the JSON body. Every other occurrence of
-                                    // "200_" is removed too.
-                                    Entityjsonresponse1 = Entityjsonresponse1.Replace("200_", "");
+                                    // stripping that prefix leaves the JSON body.
+                                    Entityjsonresponse1 = Regex.Replace(Entityjsonresponse1, "^200_", "");
 
                                     licence objfetchpropresponse = new JavaScriptSerializer().Deserialize<licence>(Entityjsonresponse1);
                                     Fetchproposalresponse.CIFCode = objfetchpropresponse.LicenceNumber.ToString();
@@ -198,11 +196,18 @@ namespace JALVOTOR
                     }
                     catch (Exception ex)
                     {
-                        // The message is discarded, so a failure inside the mapping falls through
-                        // and returns an empty string.
-                        ex.Message.ToString();
+                        // A failure inside the mapping gives the error JSON with its message.
+                        errorResponse.ErrCode = "1";
+                        errorResponse.ErrDescription = ex.Message.ToString();
+                        response = new JavaScriptSerializer().Serialize(errorResponse).ToString();
                     }
 
+                }
+                else
+                {
+                    errorResponse.ErrCode = "1";
+                    errorResponse.ErrDescription = Getentityres.response.responseMessage;
+                    response = new JavaScriptSerializer().Serialize(errorResponse).ToString();
                 }
             }
             catch

@@ -187,8 +187,8 @@ foreach (JALVOTOR.CollectionDetail coll in Jsonres.entityDetail.entityDetails.co
             catch
             {
                 // Reached on any failure in the success mapping; the same text is reparsed as an
-                // error reply. If that also fails, the outer catch swallows it and an empty string
-                // is returned.
+                // error reply. If that also fails, the outer catch gives an error reply with the
+                // exception's message.
                 var errorJson = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<getentityerrorres>(res);
                 ErrorResponse errres = new ErrorResponse();
                 if (errorJson.response.responseCode != null && errorJson.response.responseCode != "")
@@ -215,8 +215,8 @@ foreach (JALVOTOR.CollectionDetail coll in Jsonres.entityDetail.entityDetails.co
     }
     catch (Exception policyerrorres)
     {
-        // The exception text is captured but not returned; callers get an empty string.
         string errorresponse = policyerrorres.Message.ToString();
+        policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = errorresponse }).ToString();
     }
     return policyresponse;
 }

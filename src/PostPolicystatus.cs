@@ -31,7 +31,7 @@ namespace JALVOTOR
                     Policystatusresp.ErrCode = "0";
 
                 }
-                // Unlisted codes such as "04" or "08" leave Status null, so it is emitted as null.
+                // Unlisted codes such as "04" or "08" get "UW".
                 if (Jsonres.entityDetail.entityDetails.policyStatus != null && Jsonres.entityDetail.entityDetails.policyStatus != "")
                 {
                     if (Jsonres.entityDetail.entityDetails.policyStatus == "01")
@@ -66,9 +66,8 @@ namespace JALVOTOR
                     {
                         Policystatusresp.Status = "CH";
                     }
-                    // Compares against this literal text, tab included; no real code takes the
-                    // "UW" branch.
-                    if (Jsonres.entityDetail.entityDetails.policyStatus == "\tAny other status except for given cross references")
+                    // Any other status except for given cross references
+                    if (Policystatusresp.Status == null)
                     {
                         Policystatusresp.Status = "UW";
                     }
@@ -98,13 +97,14 @@ namespace JALVOTOR
                 }
 
                 policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(Policystatusresp).ToString();
-                // A failure in the mapping above is only swallowed by the inner catch, so the
-                // method returns an empty string rather than an error reply.
                 return policyresponse;
             }
             catch (Exception ex)
             {
+                // A failure in the mapping above, such as a reply without entityDetail, gives the
+                // error reply with its message.
                 string resp = ex.Message.ToString();
+                policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = resp }).ToString();
             }
 
 

@@ -16,6 +16,8 @@ namespace JALVOTOR.Tests
         private static readonly string Insurer = ConfigurationManager.AppSettings["InsurerApiUrl"];
         private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private const string GetEntityPath = "BaNCSServicesHL/api/UnderwritingServices/HealthMember/13.0/getEntity?";
+        // Parses as the success shape, but carries no entity and a code other than 200.
+        private const string NotFoundReply = "{\"entityDetail\":null,\"response\":{\"responseCode\":\"404\",\"responseMessage\":\"Not Found\"}}";
 
         private static string GetEntity(string query)
         {
@@ -62,6 +64,29 @@ namespace JALVOTOR.Tests
         }
 
         [Fact]
+        public void ProposalHolderWithoutLastNameOrBirthDateIsStillMapped()
+        {
+            string reply = GetEntity("proposalNumber=PR100567").Replace("\"lastName\":\"Verma\",", "").Replace("\"dateofBirth\":\"23/11/1990\",", "");
+            var proposal = Json.Deserialize<Fetchproposalresponse>(new FetchProposalMapping().Fetchproposalresponse(reply));
+
+            Assert.Equal("0 Neha LIC-0002-4411", string.Join(" ", proposal.ErrCode, proposal.Firstname, proposal.CIFCode));
+            Assert.Null(proposal.Lastname);
+            Assert.Null(proposal.DOB);
+        }
+
+        [Fact]
+        public void ProposalReplyThatCannotBeMappedIsAnError()
+        {
+            // PR100890 has no relations, so the success mapping fails part way.
+            var error = Json.Deserialize<ErrorResponse>(new FetchProposalMapping().Fetchproposalresponse(GetEntity("proposalNumber=PR100890")));
+            Assert.Equal("1", error.ErrCode);
+            Assert.NotEmpty(error.ErrDescription);
+
+            error = Json.Deserialize<ErrorResponse>(new FetchProposalMapping().Fetchproposalresponse(NotFoundReply));
+            Assert.Equal("1 Not Found", error.ErrCode + " " + error.ErrDescription);
+        }
+
+        [Fact]
         public void UnknownProposalGivesTheInsurersErrorDescription()
         {
             var error = Json.Deserialize<ErrorResponse>(new FetchProposalMapping().Fetchproposalresponse(GetEntity("proposalNumber=PR999999")));
@@ -72,7 +97,7 @@ namespace JALVOTOR.Tests
         }
 
         [Fact]
-        public void PolicyStatusTranslatesAListedCodeAndLeavesAnUnlistedOneNull()
+        public void PolicyStatusTranslatesAListedCodeAndGivesUWForAnUnlistedOne()
         {
             var status = Json.Deserialize<PolicystatusRES>(new MappingPolicyStatus().PolicyStatusResponse(GetEntity("policyNumber=2001-0004567-00")));
             Assert.Equal("0", status.ErrCode);
@@ -80,8 +105,7 @@ namespace JALVOTOR.Tests
             Assert.Equal("2001-0004567-00 PR100234 15/01/2027", string.Join(" ", status.PolicyNo, status.ProposalNo, status.DueDate));
 
             status = Json.Deserialize<PolicystatusRES>(new MappingPolicyStatus().PolicyStatusResponse(GetEntity("proposalNumber=PR100890")));
-            Assert.Equal("0 PR100890", status.ErrCode + " " + status.ProposalNo);
-            Assert.Null(status.Status);
+            Assert.Equal("0 PR100890 UW", string.Join(" ", status.ErrCode, status.ProposalNo, status.Status));
         }
 
         [Fact]
@@ -91,6 +115,9 @@ namespace JALVOTOR.Tests
 
             Assert.Equal("1", error.ErrCode);
             Assert.Equal("No entity found for policyNumber 2001-0000000-00", error.ErrDescription);
+
+            error = Json.Deserialize<ErrorResponse>(new MappingPolicyStatus().PolicyStatusResponse(NotFoundReply));
+            Assert.Equal("1", error.ErrCode);
         }
 
         [Fact]
