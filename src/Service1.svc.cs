@@ -17,6 +17,7 @@ using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
 using Formatting = System.Xml.Formatting;
@@ -47,11 +48,9 @@ namespace JALVOTOR
             byte[] bodyBytes = bodyReader.ReadContentAsBase64();
             encodedRequestData = Encoding.UTF8.GetString(bodyBytes);
 
+            // If DecodeBase64 returned null because of bad base64, or the text is not JSON, the
+            // envelope's Deserialize inside the try block throws, and the reply is the error body.
             string decodedString = DecodeBase64(encodedRequestData);
-            // If DecodeBase64 returned null because of bad base64, the envelope object is null.
-            // The first property read on it inside the try block then throws, and the reply is
-            // empty.
-            SYNOROEncyptedREQ policyrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
 
             string responseData = string.Empty;
             string response = string.Empty;
@@ -86,10 +85,10 @@ namespace JALVOTOR
             X509Certificate2 PrivateKeyuco = new X509Certificate2();
             try
             {
-                // The pfx file is loaded into the machine key store and persisted there, so the
+                // The pfx file is loaded into the machine key store, not persisted there, so the
                 // account the service runs under needs access to that store. If loading fails, the
                 // exception message is sent back as a plain text reply and nothing else runs.
-                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
+                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
             }
             catch (System.Security.Cryptography.CryptographicException e)
             {
@@ -103,6 +102,7 @@ namespace JALVOTOR
             try
             {
 
+                SYNOROEncyptedREQ policyrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
                 string txn_RRN = enc.GetTXNRRN();
 
                 string encryptedApiKey = enc.EncryptAPIKey(txn_RRN, PubKeyuco);
@@ -163,7 +163,7 @@ namespace JALVOTOR
                     {
 
                         // PolicyNo must be present. Calling ToString on a null value throws and
-                        // leads to an empty reply.
+                        // leads to the error reply.
                         resp_policyNo = fetchpolicy.PolicyNo.ToString();
                         // EscapeDataString keeps characters such as "/", "&" or "-" in the policy
                         // number from changing the query. For example, "12/34-5" becomes
@@ -194,9 +194,8 @@ namespace JALVOTOR
 
                         api.callApi(url, ref exceptionResponse);
 
-                        // The marker "200_" is removed before the text is mapped. Replace removes
-                        // every occurrence of it, not only a leading one.
-                        exceptionResponse = exceptionResponse.Replace("200_", "");
+                        // The leading marker "200_" is removed before the text is mapped.
+                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
                         var responseJson = fetchpol.Fetchpolicyresponse(exceptionResponse);
 
@@ -258,12 +257,11 @@ namespace JALVOTOR
             catch (Exception e)
             {
 
-                e.Message.ToString();
+                response = Convert.ToBase64String(Encoding.UTF8.GetBytes(CreateErrorResponse(e.Message)));
             }
 
-            // The variable response is still string.Empty when reqToken was missing or when any
-            // step in the try block threw an exception. In both cases the caller receives an empty
-            // text body with no error JSON.
+            // The variable response is still string.Empty when reqToken was missing, and the
+            // caller then receives an empty text body; a step that threw gave the error body.
             Message msg = System.ServiceModel.Web.WebOperationContext.Current.CreateTextResponse(response);
 
             return msg;
@@ -324,7 +322,6 @@ namespace JALVOTOR
             request = PreprocessJson(request);
 
             string decodedString = DecodeBase64(request);
-            SYNOROEncyptedREQ proposalRequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
 
             string responseData = string.Empty;
             string response = string.Empty;
@@ -361,7 +358,7 @@ namespace JALVOTOR
             X509Certificate2 PrivateKeyuco = new X509Certificate2();
             try
             {
-                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
+                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
             }
             catch (System.Security.Cryptography.CryptographicException e)
             {
@@ -373,6 +370,7 @@ namespace JALVOTOR
             try
             {
 
+                SYNOROEncyptedREQ proposalRequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
                 string txn_RRN = enc.GetTXNRRN();
 
                 string encryptedApiKey = enc.EncryptAPIKey(txn_RRN, PubKeyuco);
@@ -402,7 +400,7 @@ namespace JALVOTOR
                 prequest = enc.DecryptStringWithSessionKey(decsessionkey, reqData, decapikey);
 
                 // ProposalNo must be present in the decrypted payload. A null value makes ToString
-                // throw below, which ends in an empty reply.
+                // throw below, which ends in the error reply.
                 FetchProposalReq proposalRequest1 = new JavaScriptSerializer().Deserialize<FetchProposalReq>(prequest);
 
                 if (!string.IsNullOrEmpty(proposalRequest.reqToken))
@@ -434,7 +432,7 @@ namespace JALVOTOR
 
                         api.callApi(url, ref exceptionResponse);
 
-                        exceptionResponse = exceptionResponse.Replace("200_", "");
+                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
                         var responseJson = fetchProp.Fetchproposalresponse(exceptionResponse);
 
@@ -484,7 +482,7 @@ namespace JALVOTOR
             catch (Exception e)
             {
 
-                e.Message.ToString();
+                response = Convert.ToBase64String(Encoding.UTF8.GetBytes(CreateErrorResponse(e.Message)));
             }
 
             Message msg = System.ServiceModel.Web.WebOperationContext.Current.CreateTextResponse(response);
@@ -500,7 +498,6 @@ namespace JALVOTOR
             encodedRequestData = Encoding.UTF8.GetString(bodyBytes);
 
             string decodedString = DecodeBase64(encodedRequestData);
-            SYNOROEncyptedREQ policyStatusrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
 
             string responseData = string.Empty;
             string response = string.Empty;
@@ -538,7 +535,7 @@ namespace JALVOTOR
             X509Certificate2 PrivateKeyuco = new X509Certificate2();
             try
             {
-                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
+                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
 
             }
             catch (System.Security.Cryptography.CryptographicException e)
@@ -551,6 +548,7 @@ namespace JALVOTOR
             try
             {
 
+                SYNOROEncyptedREQ policyStatusrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
                 string txn_RRN = enc.GetTXNRRN();
 
                 string encryptedApiKey = enc.EncryptAPIKey(txn_RRN, PubKeyuco);
@@ -620,7 +618,7 @@ namespace JALVOTOR
 
                             api.callApi(url, ref exceptionResponse);
 
-                            exceptionResponse = exceptionResponse.Replace("200_", "");
+                            exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
                             // Both branches map the reply through the same policy-status mapping.
                             // Only the lookup parameter differs.
@@ -653,7 +651,7 @@ namespace JALVOTOR
 
                             api.callApi(url, ref exceptionResponse);
 
-                            exceptionResponse = exceptionResponse.Replace("200_", "");
+                            exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
                             responseJson = PolicyStatusMapping.PolicyStatusResponse(exceptionResponse);
 
@@ -708,7 +706,7 @@ namespace JALVOTOR
             catch (Exception e)
             {
 
-                e.Message.ToString();
+                response = Convert.ToBase64String(Encoding.UTF8.GetBytes(CreateErrorResponse(e.Message)));
             }
             Message msg = System.ServiceModel.Web.WebOperationContext.Current.CreateTextResponse(response);
             return msg;
@@ -721,7 +719,6 @@ namespace JALVOTOR
             encodedRequestData = Encoding.UTF8.GetString(bodyBytes);
 
             string decodedString = DecodeBase64(encodedRequestData);
-            SYNOROEncyptedREQ paymentrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
 
             string responseData = string.Empty;
             string response = string.Empty;
@@ -755,7 +752,7 @@ namespace JALVOTOR
 
             try
             {
-                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
+                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
             }
             catch (System.Security.Cryptography.CryptographicException e)
             {
@@ -766,6 +763,7 @@ namespace JALVOTOR
 
             try
             {
+                SYNOROEncyptedREQ paymentrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
                 string txn_RRN = enc.GetTXNRRN();
                 string encryptedApiKey = enc.EncryptAPIKey(txn_RRN, PubKeyuco);
                 string sessionKey1 = enc.generateSessionKey(); //Requester (SH) generates a random string that will be used for further encryption of payload and key communication with server
@@ -831,7 +829,7 @@ namespace JALVOTOR
                         // Both log rows are therefore updated with the same text.
                         API.callApi(url, responseJson, ref exceptionResponse);
 
-                        exceptionResponse = exceptionResponse.Replace("200_", "");
+                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
 
                         hsdt.Clear();
@@ -880,7 +878,7 @@ namespace JALVOTOR
             catch (Exception e)
             {
 
-                e.Message.ToString();
+                response = Convert.ToBase64String(Encoding.UTF8.GetBytes(CreateErrorResponse(e.Message)));
             }
             Message msg = System.ServiceModel.Web.WebOperationContext.Current.CreateTextResponse(response);
             return msg;
@@ -913,7 +911,6 @@ namespace JALVOTOR
             encodedRequestData = Encoding.UTF8.GetString(bodyBytes);
 
             string decodedString = DecodeBase64(encodedRequestData);
-            SYNOROEncyptedREQ paymentrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
 
             string responseData = string.Empty;
             string response = string.Empty;
@@ -954,7 +951,7 @@ namespace JALVOTOR
 
             try
             {
-                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
+                PrivateKeyuco = new X509Certificate2(PriKeyPath, passwordPriKey, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable); //Pvt Certificate/Pvt Key generated and provided by Requester (Bank)
             }
             catch (System.Security.Cryptography.CryptographicException e)
             {
@@ -965,6 +962,7 @@ namespace JALVOTOR
 
             try
             {
+                SYNOROEncyptedREQ paymentrequest = new JavaScriptSerializer().Deserialize<SYNOROEncyptedREQ>(decodedString);
                 string txn_RRN = enc.GetTXNRRN();
                 string encryptedApiKey = enc.EncryptAPIKey(txn_RRN, PubKeyuco);
                 string sessionKey1 = enc.generateSessionKey(); //Requester (SH) generates a random string that will be used for further encryption of payload and key communication with server
@@ -1013,7 +1011,7 @@ namespace JALVOTOR
 
 
                         // Each field is copied through ToString. If a field is null this throws,
-                        // the outer catch takes over, and an empty reply is returned.
+                        // the outer catch takes over, and the error reply is returned.
                         affReq1.PremiumType = paymentrequest2.PremiumType.ToString();
                         affReq1.TranId = paymentrequest2.TranId.ToString();
                         affReq1.PolicyProposalNo = paymentrequest2.PolicyProposalNo.ToString();
@@ -1027,14 +1025,13 @@ namespace JALVOTOR
                         string inputFormat = "ddMMyyyy";
                         string outputFormat = "dd/MM/yyyy";
                         DateTime date;
-                        // A date such as "05032024" in ddMMyyyy form becomes "05/03/2024". In a
-                        // custom format, ToString replaces "/" with the current culture's date
-                        // separator. If the input does not match exactly, including its length and
-                        // the digits only, TranDate is left unset on affReq1 and serializes as
-                        // null.
+                        // A date such as "05032024" in ddMMyyyy form becomes "05/03/2024", with
+                        // "/" whatever the server's culture. If the input does not match exactly,
+                        // including its length and the digits only, TranDate is left unset on
+                        // affReq1 and serializes as null.
                         if (DateTime.TryParseExact(dateString, inputFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                         {
-                            string formattedDate = date.ToString(outputFormat);
+                            string formattedDate = date.ToString(outputFormat, CultureInfo.InvariantCulture);
                             affReq1.TranDate = (formattedDate);
 
                         }
@@ -1057,7 +1054,7 @@ namespace JALVOTOR
                         // original payment payload.
                         API.callApi(url, responseJson, ref exceptionResponse);
 
-                        exceptionResponse = exceptionResponse.Replace("200_", "");
+                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
 
 
                         hsdt.Clear();
@@ -1110,7 +1107,7 @@ namespace JALVOTOR
             catch (Exception e)
             {
 
-                e.Message.ToString();
+                response = Convert.ToBase64String(Encoding.UTF8.GetBytes(CreateErrorResponse(e.Message)));
             }
             Message msg = System.ServiceModel.Web.WebOperationContext.Current.CreateTextResponse(response);
             return msg;
