@@ -14,10 +14,10 @@ namespace JALVOTOR
     public class PostAPIRequest
     {
         /// <summary>
-        /// Returns true only for a successful HTTP response; on false, responseXML holds either the
+        /// Returns true only for a successful HTTP response; on false, responseJson holds either the
         /// server's error body or an exception message.
         /// </summary>
-        public bool callApi(string url, string requestXML, ref string responseXML)
+        public bool callApi(string url, string requestJson, ref string responseJson)
         {
             try
             {
@@ -25,10 +25,9 @@ namespace JALVOTOR
                 
                 request.Method = "POST";
                 request.ContentType = "application/json";
-                string encodedStr = requestXML;
                 // ContentLength must equal the UTF-8 byte count written below, not the character
                 // count, or the request fails for non-ASCII text.
-                request.ContentLength = Encoding.UTF8.GetByteCount(encodedStr);
+                request.ContentLength = Encoding.UTF8.GetByteCount(requestJson);
                 // 180000 ms, so a call may block for up to three minutes.
                 request.Timeout = 180000;
                 
@@ -36,7 +35,7 @@ namespace JALVOTOR
                 using (Stream requestStream = request.GetRequestStream())
                 {
                     if (requestStream == null) return false;
-                    byte[] buff = Encoding.UTF8.GetBytes(encodedStr);
+                    byte[] buff = Encoding.UTF8.GetBytes(requestJson);
                     requestStream.Write(buff, 0, buff.Length);
                     requestStream.Close();
                 }
@@ -55,13 +54,12 @@ namespace JALVOTOR
                     {
                         using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                         {
-                            var errorResponse = streamReader.ReadToEnd();
-                            responseXML = errorResponse;
+                            responseJson = streamReader.ReadToEnd();
                         }
                     }
                     else
                     {
-                        responseXML = webEx.Message;
+                        responseJson = webEx.Message;
                     }
                     return false;
                 }
@@ -69,15 +67,13 @@ namespace JALVOTOR
                 using (response)
                 using (var sr = new StreamReader(response.GetResponseStream()))
                 {
-                    string responseXML1 = sr.ReadToEnd();
-
-                    responseXML = responseXML1;
+                    responseJson = sr.ReadToEnd();
                 }
             }
             catch (Exception e)
             {
 
-                responseXML = e.Message;
+                responseJson = e.Message;
                 return false;
 
             }
