@@ -16,12 +16,11 @@ namespace JALVOTOR
         public string Fetchproposalresponse(string res)
         {
 
-            // The local variable has the same name as its type.
-            Fetchproposalresponse Fetchproposalresponse = new Fetchproposalresponse();
+            Fetchproposalresponse proposalResponse = new Fetchproposalresponse();
 
             string response = string.Empty;
-            string Entityjsonvalue = string.Empty;
-            string Entityjsonresponse1 = string.Empty;
+            string partnerSpCode = string.Empty;
+            string licenceResponse = string.Empty;
             Renewaldropofflink.APIRequest apiRequest =new Renewaldropofflink.APIRequest();  
             string url = ConfigurationManager.AppSettings["LicenceLookupUrl"];
             try
@@ -43,24 +42,24 @@ namespace JALVOTOR
 
                         if (Getentityres.response.responseCode != null && Getentityres.response.responseCode != "")
                         {
-                            Fetchproposalresponse.ErrCode = "0";
+                            proposalResponse.ErrCode = "0";
                         }
 
                         if (Getentityres.entityDetail.entityDetails.proposalNumber != null && Getentityres.entityDetail.entityDetails.proposalNumber != "")
                         {
-                            Fetchproposalresponse.ProposalNo = Getentityres.entityDetail.entityDetails.proposalNumber.ToString();
+                            proposalResponse.ProposalNo = Getentityres.entityDetail.entityDetails.proposalNumber.ToString();
                         }
 
                         if (Getentityres.entityDetail.entityDetails.policyTerm != null && Getentityres.entityDetail.entityDetails.policyTerm != "")
                         {
-                            Fetchproposalresponse.PolicyTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
+                            proposalResponse.PolicyTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
                             // PremiumPaymentTerm is overwritten with "EFT" further down, so the
                             // term copied here never reaches the output.
-                            Fetchproposalresponse.PremiumPaymentTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
+                            proposalResponse.PremiumPaymentTerm = Getentityres.entityDetail.entityDetails.policyTerm.ToString();
                         }
                         if (!string.IsNullOrEmpty(Getentityres.entityDetail.entityDetails.premiumFrequency))
                         {
-                            Fetchproposalresponse.Frequency = Getentityres.entityDetail.entityDetails.premiumFrequency.ToString();
+                            proposalResponse.Frequency = Getentityres.entityDetail.entityDetails.premiumFrequency.ToString();
                         }
 
 
@@ -75,24 +74,24 @@ namespace JALVOTOR
                             {
                                 if (relation.party.initial != null && relation.party.initial != "")
                                 {
-                                    Fetchproposalresponse.Title = relation.party.initial.ToString();
+                                    proposalResponse.Title = relation.party.initial.ToString();
                                 }
 
                                 if (relation.party.firstName != null && relation.party.firstName != "")
                                 {
-                                    Fetchproposalresponse.Firstname = relation.party.firstName.ToString();
+                                    proposalResponse.Firstname = relation.party.firstName.ToString();
                                 }
                                 if (!string.IsNullOrEmpty(relation.party.middleName))
                                 {
-                                    Fetchproposalresponse.Middlename = relation.party.middleName.ToString();
+                                    proposalResponse.Middlename = relation.party.middleName.ToString();
                                 }
                                 if (!string.IsNullOrEmpty(relation.party.lastName))
                                 {
-                                    Fetchproposalresponse.Lastname = relation.party.lastName.ToString();
+                                    proposalResponse.Lastname = relation.party.lastName.ToString();
                                 }
                                 if (!string.IsNullOrEmpty(relation.party.dateofBirth))
                                 {
-                                    Fetchproposalresponse.DOB = relation.party.dateofBirth.ToString();
+                                    proposalResponse.DOB = relation.party.dateofBirth.ToString();
 
                                 }
                                 foreach (PartyDetail pd in relation.party.partyDetails)
@@ -101,7 +100,7 @@ namespace JALVOTOR
                                     {
                                         if (pd.attributes.attributeValue != null && pd.attributes.attributeValue != "")
                                         {
-                                            Fetchproposalresponse.PAN_Required = pd.attributes.attributeValue.ToString();
+                                            proposalResponse.PAN_Required = pd.attributes.attributeValue.ToString();
                                         }
                                     }
                                 }
@@ -115,23 +114,23 @@ namespace JALVOTOR
 
                             if (ba.name == "Plan")
                             {
-                                Fetchproposalresponse.Plan_name = ba.value.ToString();
+                                proposalResponse.Plan_name = ba.value.ToString();
 
                             }
                             if (ba.name == "Partner SP Code")
                             {
                                 if (ba.value != null)
                                 {
-                                    Entityjsonvalue = ba.value.ToString();
-                                    var aliceencReq = new { licenceNumber = Entityjsonvalue };
-                                    string Entityjsonvalue2 = JsonConvert.SerializeObject(aliceencReq);
-                                    apiRequest.callApipost(url, Entityjsonvalue2, ref Entityjsonresponse1);
+                                    partnerSpCode = ba.value.ToString();
+                                    var licenceRequest = new { licenceNumber = partnerSpCode };
+                                    string licenceRequestJson = JsonConvert.SerializeObject(licenceRequest);
+                                    apiRequest.callApipost(url, licenceRequestJson, ref licenceResponse);
                                     // The lookup reply is prefixed with "200_" on success;
                                     // stripping that prefix leaves the JSON body.
-                                    Entityjsonresponse1 = Regex.Replace(Entityjsonresponse1, "^200_", "");
+                                    licenceResponse = Regex.Replace(licenceResponse, "^200_", "");
 
-                                    licence objfetchpropresponse = new JavaScriptSerializer().Deserialize<licence>(Entityjsonresponse1);
-                                    Fetchproposalresponse.CIFCode = objfetchpropresponse.LicenceNumber.ToString();
+                                    licence licenceReply = new JavaScriptSerializer().Deserialize<licence>(licenceResponse);
+                                    proposalResponse.CIFCode = licenceReply.LicenceNumber.ToString();
                                 }
                             }
                             // This inner scan covers all attributes on every pass of the outer
@@ -151,7 +150,7 @@ namespace JALVOTOR
                                                 {
                                                     if (Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].value != null)
                                                     {
-                                                        Fetchproposalresponse.BankAccountNo = Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].value.ToString();
+                                                        proposalResponse.BankAccountNo = Getentityres.entityDetail.entityDetails.basicdetailAttribute[i].multisetAttribute[j].attributes[k].value.ToString();
                                                     }
                                                 }
 
@@ -167,7 +166,7 @@ namespace JALVOTOR
 
 
                         }
-                        Fetchproposalresponse.PremiumPaymentTerm = "EFT";
+                        proposalResponse.PremiumPaymentTerm = "EFT";
                         foreach (Member mi in Getentityres.entityDetail.entityDetails.members)
                             {
                                 foreach (MemberDetail md in mi.memberDetails)
@@ -176,7 +175,7 @@ namespace JALVOTOR
                                 {
                                     if (md.value != "" && md.value != null)
                                     {
-                                        Fetchproposalresponse.BasicSumAssured = md.value.ToString();
+                                        proposalResponse.BasicSumAssured = md.value.ToString();
                                     }
                                 }
                             }
@@ -187,11 +186,11 @@ namespace JALVOTOR
                         {
                             if(pm.name == "Net Premium")
                             {
-                                Fetchproposalresponse.Totalpremiumamount = pm.value.ToString();
+                                proposalResponse.Totalpremiumamount = pm.value.ToString();
                             }
                         }
 
-                        response = new JavaScriptSerializer().Serialize(Fetchproposalresponse).ToString();
+                        response = new JavaScriptSerializer().Serialize(proposalResponse).ToString();
                         return response;
                     }
                     catch (Exception ex)
