@@ -51,7 +51,6 @@ namespace JALVOTOR
             for (int i = 0; i < hexLen; i += 2)
                 plainTextByteArray[i / 2] = Convert.ToByte(plainString.Substring(i, 2), 16);
 
-            byte[] initialText = plainTextByteArray;
             // Access the RSA public key Modulus and Exponent for Bouncycastle Cryptography.
             var provider = x509publicCertificate.PublicKey.Key as RSACryptoServiceProvider;
             var rsaExParams = provider.ExportParameters(false);
@@ -61,7 +60,7 @@ namespace JALVOTOR
             var eng = new OaepEncoding(new RsaBlindedEngine(), new Sha256Digest(), new Sha256Digest(), null);
             var rsaBufferedCipher = new BufferedAsymmetricBlockCipher(eng);
             rsaBufferedCipher.Init(true, publicKeyBC);
-            rsaBufferedCipher.ProcessBytes(initialText, 0, initialText.Length);
+            rsaBufferedCipher.ProcessBytes(plainTextByteArray, 0, plainTextByteArray.Length);
             byte[] encryptedText= rsaBufferedCipher.DoFinal();
             return Convert.ToBase64String(encryptedText);
         }
@@ -89,17 +88,15 @@ namespace JALVOTOR
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.DQ),
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.InverseQ));
 
-            AsymmetricKeyParameter _privateKey = (AsymmetricKeyParameter)privateKeyBC;
-
             // Initialise OAEP padding with SHA256 to decrypt data.
             var eng = new OaepEncoding(new RsaBlindedEngine(), new Sha256Digest(), new Sha256Digest(), null);
             var rsaBufferedCipher2 = new BufferedAsymmetricBlockCipher(eng);
-            rsaBufferedCipher2.Init(false, _privateKey);
+            rsaBufferedCipher2.Init(false, privateKeyBC);
             rsaBufferedCipher2.ProcessBytes(encryptedText, 0, encryptedText.Length);
-            byte[] reqToken = rsaBufferedCipher2.DoFinal();
+            byte[] sessionKeyBytes = rsaBufferedCipher2.DoFinal();
             // BitConverter gives "AB-CD-..." in upper case, so the dashes are stripped and the
             // text lowered to match generateSessionKey's format.
-            string plainString = BitConverter.ToString(reqToken);
+            string plainString = BitConverter.ToString(sessionKeyBytes);
             // To remove additional "-" from hex
             plainString = plainString.Replace("-", "").ToLower();
             return plainString;
@@ -265,12 +262,10 @@ namespace JALVOTOR
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.DQ),
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.InverseQ));
 
-            AsymmetricKeyParameter _privateKey = (AsymmetricKeyParameter)privateKeyBC;
-
             // Initialise OAEP padding with SHA256 to decrypt data.
             var eng = new OaepEncoding(new RsaBlindedEngine(), new Sha256Digest(), new Sha256Digest(), null);
             var rsaBufferedCipher2 = new BufferedAsymmetricBlockCipher(eng);
-            rsaBufferedCipher2.Init(false, _privateKey);
+            rsaBufferedCipher2.Init(false, privateKeyBC);
             rsaBufferedCipher2.ProcessBytes(encryptedApiKeyByteArray, 0, encryptedApiKeyByteArray.Length);
             byte[] decryptedApiKeyByteArray = rsaBufferedCipher2.DoFinal();
             
@@ -322,7 +317,6 @@ namespace JALVOTOR
         /// </summary>
         public bool VerifySignedStringWithDSC(string PlainText, string Signature, X509Certificate2 x509publicCertificate)
         {
-            bool retValue = false;
             // Access the RSA public key Modulus and Exponent for Bouncycastle Cryptography.
             var provider = (RSACryptoServiceProvider)x509publicCertificate.PublicKey.Key;
             var rsaExParams = provider.ExportParameters(false);
@@ -332,12 +326,9 @@ namespace JALVOTOR
             ISigner rsaSigner = SignerUtilities.GetSigner("SHA512withRSA");
             rsaSigner.Init(false, publicKeyBC);
             byte[] plainTextByteArray = System.Text.Encoding.UTF8.GetBytes(PlainText);
-            byte[] signedTextByteArray;
-            signedTextByteArray = Convert.FromBase64String(Signature);
+            byte[] signedTextByteArray = Convert.FromBase64String(Signature);
             rsaSigner.BlockUpdate(plainTextByteArray, 0, plainTextByteArray.Length);
-            retValue = rsaSigner.VerifySignature(signedTextByteArray); //true or false
-
-            return retValue; //returns true or false
+            return rsaSigner.VerifySignature(signedTextByteArray); //true or false
         }
 
         /// <summary>
@@ -360,12 +351,10 @@ namespace JALVOTOR
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.DQ),
                 new Org.BouncyCastle.Math.BigInteger(1, rsaparameters.InverseQ));
 
-            AsymmetricKeyParameter _privateKey = (AsymmetricKeyParameter)privateKeyBC;
-
             //Signing using SHA512 with RSA
             ISigner rsaSigner = SignerUtilities.GetSigner("SHA512withRSA");
 
-            rsaSigner.Init(true, _privateKey);
+            rsaSigner.Init(true, privateKeyBC);
 
             // Updating the byte[] with byte[] value of the Text sent!!
 
