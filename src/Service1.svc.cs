@@ -67,9 +67,9 @@ namespace JALVOTOR
             string resp_reqToken;
             APIRequest api = new APIRequest();
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
-            DAL dk = new DAL();
+            DAL dal = new DAL();
             string strPolicyNo = string.Empty;
-            string exceptionResponse = string.Empty;
+            string apiResponse = string.Empty;
             string resp_policyNo;
             string encryptedresp = string.Empty;
             EncryptedRESPONSE encRESP = new EncryptedRESPONSE();
@@ -182,33 +182,33 @@ namespace JALVOTOR
                         // new log row, and the matching SP_UpdateLogs call below writes the
                         // response into that row. The first row logs the inbound call and the
                         // mapped reply. The second row logs the outbound URL and the raw back-end
-                        // text. Keep ADD and ADD1 paired with the right update.
-                        int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        // text. Keep inboundLogId and outboundLogId paired with the right update.
+                        int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", url.ToString());
                         hsdt.Add("@RequestMessage", "");
-                        int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
-                        api.callApi(url, ref exceptionResponse);
+                        api.callApi(url, ref apiResponse);
 
                         // The leading marker "200_" is removed before the text is mapped.
-                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
+                        apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
-                        var responseJson = fetchpol.Fetchpolicyresponse(exceptionResponse);
+                        var responseJson = fetchpol.Fetchpolicyresponse(apiResponse);
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD);
+                        hsdt.Add("@Id", inboundLogId);
                         hsdt.Add("@ResMessage", responseJson.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD1);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        hsdt.Add("@Id", outboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                         // The reply body is encrypted with the same session key and API key that
@@ -236,9 +236,9 @@ namespace JALVOTOR
 
                         };
 
-                        exceptionResponse = new JavaScriptSerializer().Serialize(encRESPO);
+                        apiResponse = new JavaScriptSerializer().Serialize(encRESPO);
 
-                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(exceptionResponse));
+                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(apiResponse));
                     }
                     else
                     {
@@ -246,9 +246,9 @@ namespace JALVOTOR
                         // This error reply is plain JSON wrapped in base64. It is neither
                         // encrypted nor signed, so the client must accept an unsigned body when
                         // statusCd is "1".
-                        exceptionResponse = CreateErrorResponse("Invalid Request Token");
+                        apiResponse = CreateErrorResponse("Invalid Request Token");
 
-                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(exceptionResponse));
+                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(apiResponse));
 
                     }
 
@@ -333,7 +333,7 @@ namespace JALVOTOR
             string decapikey = string.Empty;
             string decsessionkey = string.Empty;
             string encsessionkey = string.Empty;
-            string exceptionResponse = string.Empty;
+            string apiResponse = string.Empty;
             string encryptedresp = string.Empty;
             string resp_reqToken;
             string resp_eproposalNumber;
@@ -342,14 +342,14 @@ namespace JALVOTOR
             FetchProposalMapping fetchProp = new FetchProposalMapping();
             APIRequest api = new APIRequest();
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
-            DAL dk = new DAL();
+            DAL dal = new DAL();
 
             string PubkeyPath = @"E:\ServiceAccount\keys\certificateSYNORO.cer";
             X509Certificate2 PubKeyuco = new X509Certificate2(PubkeyPath); //Public Key certificate
             // This certificate is loaded at the start of the call. The decryption, verification
             // and signing steps below use PubKeyuco and PrivateKeyuco.
             string PubkeyPathSYNORO = @"E:\ServiceAccount\keys\New folder\ucoabhipublickey.cer";
-            X509Certificate2 PubKeyUCOpassword = new X509Certificate2(PubkeyPathSYNORO);
+            X509Certificate2 PubKeySYNORO = new X509Certificate2(PubkeyPathSYNORO);
             string PriKeyPath = @"E:\ServiceAccount\keys\synoro.pfx";
             string passwordPriKey = "<pfx-password>";
             EncryptandDecrypt enc = new EncryptandDecrypt();
@@ -422,29 +422,29 @@ namespace JALVOTOR
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
                         hsdt.Add("@RequestMessage", responseData);
-                        int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", url.ToString());
                         hsdt.Add("@RequestMessage", "");
-                        int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
-                        api.callApi(url, ref exceptionResponse);
+                        api.callApi(url, ref apiResponse);
 
-                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
+                        apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
-                        var responseJson = fetchProp.Fetchproposalresponse(exceptionResponse);
+                        var responseJson = fetchProp.Fetchproposalresponse(apiResponse);
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD);
+                        hsdt.Add("@Id", inboundLogId);
                         hsdt.Add("@ResMessage", responseJson.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD1);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        hsdt.Add("@Id", outboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
 
@@ -466,15 +466,15 @@ namespace JALVOTOR
 
                         };
 
-                        exceptionResponse = new JavaScriptSerializer().Serialize(encRESPO);
+                        apiResponse = new JavaScriptSerializer().Serialize(encRESPO);
 
-                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(exceptionResponse));
+                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(apiResponse));
                     }
                     else
                     {
-                        exceptionResponse = CreateErrorResponse("Invalid Request Token");
+                        apiResponse = CreateErrorResponse("Invalid Request Token");
 
-                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(exceptionResponse));
+                        response = Convert.ToBase64String(Encoding.UTF8.GetBytes(apiResponse));
                     }
 
                 }
@@ -513,11 +513,11 @@ namespace JALVOTOR
             MappingPolicyStatus PolicyStatusMapping = new MappingPolicyStatus();
             APIRequest api = new APIRequest();
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
-            DAL dk = new DAL();
+            DAL dal = new DAL();
             string resp_reqToken;
             string policyNumberOrProposalNumber;
             string responseJson;
-            string exceptionResponse = string.Empty;
+            string apiResponse = string.Empty;
             string response1 = string.Empty;
             string encryptedresp = string.Empty;
             EncryptedRESPONSE encRESP = new EncryptedRESPONSE();
@@ -609,30 +609,30 @@ namespace JALVOTOR
                             // This branch logs the still-encrypted reqData, while the other
                             // operations log the decrypted request serialized again.
                             hsdt.Add("@RequestMessage", reqData.ToString());
-                            int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                            int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                             hsdt.Clear();
                             hsdt.Add("@RequestUri", url.ToString());
                             hsdt.Add("@RequestMessage", "");
-                            int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                            int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
-                            api.callApi(url, ref exceptionResponse);
+                            api.callApi(url, ref apiResponse);
 
-                            exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
+                            apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
                             // Both branches map the reply through the same policy-status mapping.
                             // Only the lookup parameter differs.
-                            responseJson = PolicyStatusMapping.PolicyStatusResponse(exceptionResponse);
+                            responseJson = PolicyStatusMapping.PolicyStatusResponse(apiResponse);
 
                             hsdt.Clear();
-                            hsdt.Add("@Id", ADD);
+                            hsdt.Add("@Id", inboundLogId);
                             hsdt.Add("@ResMessage", responseJson);
-                            dk.execute_sprc("SP_UpdateLogs", hsdt);
+                            dal.execute_sprc("SP_UpdateLogs", hsdt);
 
                             hsdt.Clear();
-                            hsdt.Add("@Id", ADD1);
-                            hsdt.Add("@ResMessage", exceptionResponse);
-                            dk.execute_sprc("SP_UpdateLogs", hsdt);
+                            hsdt.Add("@Id", outboundLogId);
+                            hsdt.Add("@ResMessage", apiResponse);
+                            dal.execute_sprc("SP_UpdateLogs", hsdt);
                         }
                         else
                         {
@@ -642,30 +642,30 @@ namespace JALVOTOR
                             hsdt.Clear();
                             hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
                             hsdt.Add("@RequestMessage", reqData.ToString());
-                            int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                            int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                             hsdt.Clear();
                             hsdt.Add("@RequestUri", url.ToString());
                             hsdt.Add("@RequestMessage", "");
-                            int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                            int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
-                            api.callApi(url, ref exceptionResponse);
+                            api.callApi(url, ref apiResponse);
 
-                            exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
+                            apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
-                            responseJson = PolicyStatusMapping.PolicyStatusResponse(exceptionResponse);
+                            responseJson = PolicyStatusMapping.PolicyStatusResponse(apiResponse);
 
 
                             hsdt.Clear();
-                            hsdt.Add("@Id", ADD);
+                            hsdt.Add("@Id", inboundLogId);
                             hsdt.Add("@ResMessage", responseJson);
-                            dk.execute_sprc("SP_UpdateLogs", hsdt);
+                            dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                             hsdt.Clear();
-                            hsdt.Add("@Id", ADD1);
-                            hsdt.Add("@ResMessage", exceptionResponse);
-                            dk.execute_sprc("SP_UpdateLogs", hsdt);
+                            hsdt.Add("@Id", outboundLogId);
+                            hsdt.Add("@ResMessage", apiResponse);
+                            dal.execute_sprc("SP_UpdateLogs", hsdt);
                         }
 
 
@@ -734,12 +734,12 @@ namespace JALVOTOR
             MappingPolicyStatus PolicyStatusMapping = new MappingPolicyStatus();
             APIRequest api = new APIRequest();
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
-            DAL dk = new DAL();
+            DAL dal = new DAL();
             string resp_reqToken;
             string policyNumberOrProposalNumber;
             string responseJson;
             string url;
-            string exceptionResponse = string.Empty;
+            string apiResponse = string.Empty;
             string response1 = string.Empty;
             string encryptedresp = string.Empty;
             EncryptedRESPONSE encRESP = new EncryptedRESPONSE();
@@ -817,33 +817,33 @@ namespace JALVOTOR
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
                         hsdt.Add("@RequestMessage", responseJson.ToString());
-                        int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", url.ToString());
                         hsdt.Add("@RequestMessage", responseJson.ToString());
-                        int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                         // The back-end reply, minus "200_", becomes the body that is encrypted.
                         // Both log rows are therefore updated with the same text.
-                        API.callApi(url, responseJson, ref exceptionResponse);
+                        API.callApi(url, responseJson, ref apiResponse);
 
-                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
-
-
-                        hsdt.Clear();
-                        hsdt.Add("@Id", ADD);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD1);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        hsdt.Add("@Id", inboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
-                        var responseData11 = exceptionResponse;
+
+                        hsdt.Clear();
+                        hsdt.Add("@Id", outboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
+
+                        var responseData11 = apiResponse;
 
                         encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseData11, decapikey);
 
@@ -926,12 +926,12 @@ namespace JALVOTOR
             MappingPolicyStatus PolicyStatusMapping = new MappingPolicyStatus();
             APIRequest api = new APIRequest();
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
-            DAL dk = new DAL();
+            DAL dal = new DAL();
             string resp_reqToken;
             string policyNumberOrProposalNumber;
             string responseJson;
             string url;
-            string exceptionResponse = string.Empty;
+            string apiResponse = string.Empty;
             string response1 = string.Empty;
             string encryptedresp = string.Empty;
             EncryptedRESPONSE encRESP = new EncryptedRESPONSE();
@@ -1041,36 +1041,36 @@ namespace JALVOTOR
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
                         hsdt.Add("@RequestMessage", responseJson.ToString());
-                        int ADD = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", url.ToString());
                         hsdt.Add("@RequestMessage", responseJson.ToString());
-                        int ADD1 = dk.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
+                        int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         // The reshaped affinity request is what gets logged and posted, not the
                         // original payment payload.
-                        API.callApi(url, responseJson, ref exceptionResponse);
+                        API.callApi(url, responseJson, ref apiResponse);
 
-                        exceptionResponse = Regex.Replace(exceptionResponse, "^200_", "");
-
-
-                        hsdt.Clear();
-                        hsdt.Add("@Id", ADD);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        apiResponse = Regex.Replace(apiResponse, "^200_", "");
 
 
                         hsdt.Clear();
-                        hsdt.Add("@Id", ADD1);
-                        hsdt.Add("@ResMessage", exceptionResponse.ToString());
-                        dk.execute_sprc("SP_UpdateLogs", hsdt);
+                        hsdt.Add("@Id", inboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
+
+
+                        hsdt.Clear();
+                        hsdt.Add("@Id", outboundLogId);
+                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        dal.execute_sprc("SP_UpdateLogs", hsdt);
 
                         // As with payment posting, the raw back-end text, minus "200_", is
                         // returned to the caller without mapping.
-                        var responseData11 = exceptionResponse;
+                        var responseData11 = apiResponse;
 
 
                         encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseData11, decapikey);
