@@ -187,7 +187,7 @@ namespace JALVOTOR
 
 
                         hsdt.Clear();
-                        hsdt.Add("@RequestUri", url.ToString());
+                        hsdt.Add("@RequestUri", url);
                         hsdt.Add("@RequestMessage", "");
                         int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
@@ -201,13 +201,13 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@Id", inboundLogId);
-                        hsdt.Add("@ResMessage", responseJson.ToString());
+                        hsdt.Add("@ResMessage", responseJson);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@Id", outboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
@@ -224,7 +224,7 @@ namespace JALVOTOR
                         // response object below.
                         var respDataToSign = respType + "." + apiKeyForRequest + "." + encsessionkey + "." + encryptedresp;
 
-                        string respTokenResult = (enc.SignStringWithDSC(respDataToSign, PrivateKeyuco));
+                        string respTokenResult = enc.SignStringWithDSC(respDataToSign, PrivateKeyuco);
 
                         var encRESPO = new EncryptedRESPONSE
                         {
@@ -425,7 +425,7 @@ namespace JALVOTOR
                         int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                         hsdt.Clear();
-                        hsdt.Add("@RequestUri", url.ToString());
+                        hsdt.Add("@RequestUri", url);
                         hsdt.Add("@RequestMessage", "");
                         int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
@@ -438,12 +438,12 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@Id", inboundLogId);
-                        hsdt.Add("@ResMessage", responseJson.ToString());
+                        hsdt.Add("@ResMessage", responseJson);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
                         hsdt.Clear();
                         hsdt.Add("@Id", outboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
@@ -454,7 +454,7 @@ namespace JALVOTOR
 
                         var respDataToSign = respType + "." + apiKeyForRequest + "."+encsessionkey+"." + encryptedresp;
 
-                        string respTokenResult = (enc.SignStringWithDSC(respDataToSign, PrivateKeyuco));
+                        string respTokenResult = enc.SignStringWithDSC(respDataToSign, PrivateKeyuco);
 
                         var encRESPO = new EncryptedRESPONSE
                         {
@@ -608,11 +608,11 @@ namespace JALVOTOR
                             hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
                             // This branch logs the still-encrypted reqData, while the other
                             // operations log the decrypted request serialized again.
-                            hsdt.Add("@RequestMessage", reqData.ToString());
+                            hsdt.Add("@RequestMessage", reqData);
                             int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                             hsdt.Clear();
-                            hsdt.Add("@RequestUri", url.ToString());
+                            hsdt.Add("@RequestUri", url);
                             hsdt.Add("@RequestMessage", "");
                             int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
@@ -641,11 +641,11 @@ namespace JALVOTOR
                             
                             hsdt.Clear();
                             hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
-                            hsdt.Add("@RequestMessage", reqData.ToString());
+                            hsdt.Add("@RequestMessage", reqData);
                             int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                             hsdt.Clear();
-                            hsdt.Add("@RequestUri", url.ToString());
+                            hsdt.Add("@RequestUri", url);
                             hsdt.Add("@RequestMessage", "");
                             int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
@@ -671,15 +671,13 @@ namespace JALVOTOR
 
                         // responseJson holds the mapped reply from whichever branch ran. Each
                         // branch reassigns it, replacing the serialized request it held at first.
-                        var responseData11 = responseJson;
-
-                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseData11, decapikey);
+                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseJson, decapikey);
 
                         var respType = "Resp";
 
                         var respDataToSign = respType + "." + apiKeyForRequest + "." + encsessionkey + "." + encryptedresp;
 
-                        string respTokenResult = (enc.SignStringWithDSC(respDataToSign, PrivateKeyuco));
+                        string respTokenResult = enc.SignStringWithDSC(respDataToSign, PrivateKeyuco);
 
                         var encRESPO = new EncryptedRESPONSE
                         {
@@ -736,7 +734,6 @@ namespace JALVOTOR
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
             DAL dal = new DAL();
             string resp_reqToken;
-            string policyNumberOrProposalNumber;
             string responseJson;
             string url;
             string apiResponse = string.Empty;
@@ -816,13 +813,13 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
-                        hsdt.Add("@RequestMessage", responseJson.ToString());
+                        hsdt.Add("@RequestMessage", responseJson);
                         int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         hsdt.Clear();
-                        hsdt.Add("@RequestUri", url.ToString());
-                        hsdt.Add("@RequestMessage", responseJson.ToString());
+                        hsdt.Add("@RequestUri", url);
+                        hsdt.Add("@RequestMessage", responseJson);
                         int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
                         // The back-end reply, minus "200_", becomes the body that is encrypted.
@@ -834,24 +831,22 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@Id", inboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@Id", outboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
-                        var responseData11 = apiResponse;
-
-                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseData11, decapikey);
+                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, apiResponse, decapikey);
 
                         var respType = "Resp";
 
                         var respDataToSign = respType + "." + apiKeyForRequest + "." + encsessionkey + "." + encryptedresp;
 
-                        string respTokenResult = (enc.SignStringWithDSC(respDataToSign, PrivateKeyuco));
+                        string respTokenResult = enc.SignStringWithDSC(respDataToSign, PrivateKeyuco);
 
                         var encRESPO = new EncryptedRESPONSE
                         {
@@ -928,7 +923,6 @@ namespace JALVOTOR
             System.Collections.Hashtable hsdt = new System.Collections.Hashtable();
             DAL dal = new DAL();
             string resp_reqToken;
-            string policyNumberOrProposalNumber;
             string responseJson;
             string url;
             string apiResponse = string.Empty;
@@ -1032,7 +1026,7 @@ namespace JALVOTOR
                         if (DateTime.TryParseExact(dateString, inputFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                         {
                             string formattedDate = date.ToString(outputFormat, CultureInfo.InvariantCulture);
-                            affReq1.TranDate = (formattedDate);
+                            affReq1.TranDate = formattedDate;
 
                         }
 
@@ -1040,13 +1034,13 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@RequestUri", HttpContext.Current.Request.Url.ToString());
-                        hsdt.Add("@RequestMessage", responseJson.ToString());
+                        hsdt.Add("@RequestMessage", responseJson);
                         int inboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
                         hsdt.Clear();
-                        hsdt.Add("@RequestUri", url.ToString());
-                        hsdt.Add("@RequestMessage", responseJson.ToString());
+                        hsdt.Add("@RequestUri", url);
+                        hsdt.Add("@RequestMessage", responseJson);
                         int outboundLogId = dal.execute_sprc_with_return("sp_TPA_InsertServiceLog", hsdt);
 
 
@@ -1059,26 +1053,23 @@ namespace JALVOTOR
 
                         hsdt.Clear();
                         hsdt.Add("@Id", inboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
 
                         hsdt.Clear();
                         hsdt.Add("@Id", outboundLogId);
-                        hsdt.Add("@ResMessage", apiResponse.ToString());
+                        hsdt.Add("@ResMessage", apiResponse);
                         dal.execute_sprc("SP_UpdateLogs", hsdt);
 
                         // As with payment posting, the raw back-end text, minus "200_", is
                         // returned to the caller without mapping.
-                        var responseData11 = apiResponse;
-
-
-                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, responseData11, decapikey);
+                        encryptedresp = enc.EncryptStringWithSessionKey(decsessionkey, apiResponse, decapikey);
                         var respType = "Resp";
 
                         var respDataToSign = respType + "." + apiKeyForRequest + "."+encsessionkey+"." + encryptedresp;
 
-                        string respTokenResult = (enc.SignStringWithDSC(respDataToSign, PrivateKeyuco));
+                        string respTokenResult = enc.SignStringWithDSC(respDataToSign, PrivateKeyuco);
 
                         var encRESPO = new EncryptedRESPONSE
                         {
