@@ -145,14 +145,14 @@ namespace JALVOTOR
                 {
                     resp_reqToken = policyrequest.reqToken;
 
-                    var reqToken = apiKeyForRequest + "." + sessionKey + "." + reqData;
+                    var reqDataToVerify = apiKeyForRequest + "." + sessionKey + "." + reqData;
 
                     // The signature covers the three request fields exactly as they arrived, still
                     // encrypted, joined by "." in the order apiKey.sessionKey.reqData. The check
                     // uses the public certificate, so the partner must sign that same string with
                     // the matching private key. Changing the order or the separator makes every
                     // token fail.
-                    bool token = enc.VerifySignedStringWithDSC(reqToken, resp_reqToken, PubKeyuco);
+                    bool token = enc.VerifySignedStringWithDSC(reqDataToVerify, resp_reqToken, PubKeyuco);
 
                     // The payload is deserialized before the token is checked. Malformed decrypted
                     // JSON therefore ends the call in the catch block even when the token would
@@ -407,9 +407,9 @@ namespace JALVOTOR
                 {
                     resp_reqToken = proposalRequest.reqToken;
 
-                    var reqToken = apiKeyForRequest + "." + sessionKey + "." + reqData;
+                    var reqDataToVerify = apiKeyForRequest + "." + sessionKey + "." + reqData;
 
-                    bool token = enc.VerifySignedStringWithDSC(reqToken, resp_reqToken, PubKeyuco);
+                    bool token = enc.VerifySignedStringWithDSC(reqDataToVerify, resp_reqToken, PubKeyuco);
 
                     if (token)
                     {
@@ -584,9 +584,9 @@ namespace JALVOTOR
                 {
                     resp_reqToken = policyStatusrequest.reqToken;
 
-                    var reqToken = apiKeyForRequest + "." + sessionKey + "." + reqData;
+                    var reqDataToVerify = apiKeyForRequest + "." + sessionKey + "." + reqData;
 
-                    bool token = enc.VerifySignedStringWithDSC(reqToken, resp_reqToken, PubKeyuco);
+                    bool token = enc.VerifySignedStringWithDSC(reqDataToVerify, resp_reqToken, PubKeyuco);
 
                     if (token)
                     {
@@ -798,9 +798,9 @@ namespace JALVOTOR
                 {
                     resp_reqToken = paymentrequest.reqToken;
 
-                    var reqToken = apiKeyForRequest + "." + sessionKey + "." + reqData;
+                    var reqDataToVerify = apiKeyForRequest + "." + sessionKey + "." + reqData;
 
-                    bool token = enc.VerifySignedStringWithDSC(reqToken, resp_reqToken, PubKeyuco);
+                    bool token = enc.VerifySignedStringWithDSC(reqDataToVerify, resp_reqToken, PubKeyuco);
 
                     if (token)
                     {
@@ -993,9 +993,9 @@ namespace JALVOTOR
                 {
                     resp_reqToken = paymentrequest.reqToken;
 
-                    var reqToken = apiKeyForRequest + "." + sessionKey + "." + reqData;
+                    var reqDataToVerify = apiKeyForRequest + "." + sessionKey + "." + reqData;
 
-                    bool token = enc.VerifySignedStringWithDSC(reqToken, resp_reqToken, PubKeyuco);
+                    bool token = enc.VerifySignedStringWithDSC(reqDataToVerify, resp_reqToken, PubKeyuco);
 
                     if (token)
                     {
