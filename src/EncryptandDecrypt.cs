@@ -90,10 +90,10 @@ namespace JALVOTOR
 
             // Initialise OAEP padding with SHA256 to decrypt data.
             var eng = new OaepEncoding(new RsaBlindedEngine(), new Sha256Digest(), new Sha256Digest(), null);
-            var rsaBufferedCipher2 = new BufferedAsymmetricBlockCipher(eng);
-            rsaBufferedCipher2.Init(false, privateKeyBC);
-            rsaBufferedCipher2.ProcessBytes(encryptedText, 0, encryptedText.Length);
-            byte[] sessionKeyBytes = rsaBufferedCipher2.DoFinal();
+            var rsaBufferedCipher = new BufferedAsymmetricBlockCipher(eng);
+            rsaBufferedCipher.Init(false, privateKeyBC);
+            rsaBufferedCipher.ProcessBytes(encryptedText, 0, encryptedText.Length);
+            byte[] sessionKeyBytes = rsaBufferedCipher.DoFinal();
             // BitConverter gives "AB-CD-..." in upper case, so the dashes are stripped and the
             // text lowered to match generateSessionKey's format.
             string plainString = BitConverter.ToString(sessionKeyBytes);
@@ -264,10 +264,10 @@ namespace JALVOTOR
 
             // Initialise OAEP padding with SHA256 to decrypt data.
             var eng = new OaepEncoding(new RsaBlindedEngine(), new Sha256Digest(), new Sha256Digest(), null);
-            var rsaBufferedCipher2 = new BufferedAsymmetricBlockCipher(eng);
-            rsaBufferedCipher2.Init(false, privateKeyBC);
-            rsaBufferedCipher2.ProcessBytes(encryptedApiKeyByteArray, 0, encryptedApiKeyByteArray.Length);
-            byte[] decryptedApiKeyByteArray = rsaBufferedCipher2.DoFinal();
+            var rsaBufferedCipher = new BufferedAsymmetricBlockCipher(eng);
+            rsaBufferedCipher.Init(false, privateKeyBC);
+            rsaBufferedCipher.ProcessBytes(encryptedApiKeyByteArray, 0, encryptedApiKeyByteArray.Length);
+            byte[] decryptedApiKeyByteArray = rsaBufferedCipher.DoFinal();
             
             // Convert decrypted byte array to string
             return System.Text.Encoding.UTF8.GetString(decryptedApiKeyByteArray);

@@ -197,7 +197,7 @@ namespace JALVOTOR
                     {
                         // A failure inside the mapping gives the error JSON with its message.
                         errorResponse.ErrCode = "1";
-                        errorResponse.ErrDescription = ex.Message.ToString();
+                        errorResponse.ErrDescription = ex.Message;
                         response = new JavaScriptSerializer().Serialize(errorResponse).ToString();
                     }
 

@@ -213,10 +213,9 @@ foreach (JALVOTOR.CollectionDetail coll in Jsonres.entityDetail.entityDetails.co
 
             return policyresponse;
     }
-    catch (Exception policyerrorres)
+    catch (Exception ex)
     {
-        string errorresponse = policyerrorres.Message.ToString();
-        policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = errorresponse }).ToString();
+        policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = ex.Message }).ToString();
     }
     return policyresponse;
 }

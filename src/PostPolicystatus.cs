@@ -103,8 +103,7 @@ namespace JALVOTOR
             {
                 // A failure in the mapping above, such as a reply without entityDetail, gives the
                 // error reply with its message.
-                string resp = ex.Message.ToString();
-                policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = resp }).ToString();
+                policyresponse = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(new ErrorResponse { ErrCode = "1", ErrDescription = ex.Message }).ToString();
             }
 
 
